@@ -1,7 +1,7 @@
 using Net7.Models;
 using Net7.Repository.Interfaces;
 using Net7.Herramientas;
-using Net7.Herramientas.Seguridad.Encriptar_Aes_256;
+using static Net7.Herramientas.Seguridad.Encriptar_Aes_256;
 
 namespace Net7.Repository.SqlServer;
 /// <summary>

@@ -1,0 +1,5 @@
+namespace Net7.Services.Interfaces;
+
+public interface IBaseServices
+{
+}

@@ -1,0 +1,10 @@
+using Net7.Models;
+
+namespace Net7.Services.Interfaces;
+
+public interface IValesLiberdosServices
+{
+    string IdRegion { get; set; }
+    Task<ResultadoDto> Insert(List<ValesLiberadosOnlineDto> pEntity);
+    Task<ResultadoDto> InsertProd(List<ValesLiberadosProductoOnlineDto> pEntity);
+}

@@ -1,0 +1,5 @@
+namespace Net7.Repository.Interfaces;
+
+public interface IBaseRepository
+{
+}

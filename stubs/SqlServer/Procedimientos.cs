@@ -46,7 +46,8 @@ public class Procedimientos
             {
                 if (nombre.EndsWith("InsertUpdate", StringComparison.OrdinalIgnoreCase))
                     return InsertUpdate(nombre[2..^"InsertUpdate".Length], (string)pParametros["@pEntidad"]!);
-                if (nombre.EndsWith("Consultas", StringComparison.OrdinalIgnoreCase))
+                // A table's query procedure exists once an InsertUpdate has made the table.
+                if (nombre.EndsWith("Consultas", StringComparison.OrdinalIgnoreCase) && _tablas.ContainsKey(nombre[2..^"Consultas".Length]))
                     return Consultas(nombre[2..^"Consultas".Length], (string)pParametros["@pEntidad"]!);
             }
         }
@@ -137,7 +138,7 @@ public class Procedimientos
     private (string[], List<object[]>) Consultas(string pTabla, string pEntidad)
     {
         var filtro = JsonNode.Parse(pEntidad)!.AsObject();
-        var filas = Tabla(pTabla).Where(f => filtro.All(c => JsonNode.DeepEquals(f[c.Key], c.Value))).ToList();
+        var filas = _tablas[pTabla].Where(f => filtro.All(c => JsonNode.DeepEquals(f[c.Key], c.Value))).ToList();
         if (filas.Count == 0)
             return Resultado(-1, "", "No existe un registro que coincida con la consulta.");
         return Resultado(0, new JsonArray(filas.Select(f => f.DeepClone()).ToArray()).ToJsonString(), "");

@@ -1,4 +1,4 @@
-// Stand-in for SQL Server, for trying the back end on a machine without one:
+// Stand-in for SQL Server that serves only what this back end calls, for trying it on a machine without one:
 // dotnet run --project stubs/SqlServer -- --port 1433 --password <pw>
 using Net7.Stubs.SqlServer;
 

@@ -121,7 +121,7 @@ namespace Net7.Herramientas
                 {
                     Respuesta result = new Respuesta();
 
-                    char[] charCifrado = new char[strTextoPlano.Length + 1];
+                    char[] charCifrado = new char[strTextoPlano.Length];
                     try
                     {
                         for (int i = 0; i <= strTextoPlano.Length - 1; i++)
@@ -148,7 +148,7 @@ namespace Net7.Herramientas
                 {
                     Respuesta result = new Respuesta();
 
-                    char[] charCifrado = new char[strTextoCifrado.Length + 1];
+                    char[] charCifrado = new char[strTextoCifrado.Length];
                     try
                     {
                         for (int i = 0; i <= strTextoCifrado.Length - 1; i++)

@@ -71,8 +71,7 @@ public class ApiTests : IClassFixture<ApiFixture>
         Assert.Equal(4, textos.Count);
         foreach (var (datosEncriptados, texto) in textos)
         {
-            // Cesar leaves a trailing '\0' on each pass, which stays in the encrypted text.
-            Assert.Equal(texto, new Cesar(3).Descifra(aes.Descifra(datosEncriptados).Mensaje).Mensaje.TrimEnd('\0'));
+            Assert.Equal(texto, new Cesar(3).Descifra(aes.Descifra(datosEncriptados).Mensaje).Mensaje);
         }
     }
 

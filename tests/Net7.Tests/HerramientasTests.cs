@@ -11,6 +11,7 @@ public class HerramientasTests
     {
         Assert.Equal("Texto de prueba ñ", Seguridad.Decrypt(Seguridad.Encrypt("Texto de prueba ñ")));
         Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", Seguridad.GetSHA256("abc"));
+        Assert.Equal("024bb90888ca89a15a19e9bdd8c712bfb070465fce1ef25e43c170ea44fc5e5f", Seguridad.GetSHA256("ñ"));
     }
 
     [Fact]

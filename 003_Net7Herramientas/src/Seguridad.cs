@@ -10,11 +10,11 @@ namespace Net7.Herramientas
             string key = "<TRIPLE_DES_KEY>";
             byte[] messageBytes = Encoding.UTF8.GetBytes(pMensaje);
 
-            TripleDES cipher = TripleDES.Create();
+            using TripleDES cipher = TripleDES.Create();
             cipher.Key = MD5.HashData(Encoding.UTF8.GetBytes(key));
             cipher.Mode = CipherMode.ECB;
 
-            ICryptoTransform cryptoTransform = cipher.CreateEncryptor();
+            using ICryptoTransform cryptoTransform = cipher.CreateEncryptor();
 
             byte[] resultBytes = cryptoTransform.TransformFinalBlock(messageBytes, 0, messageBytes.Length);
 
@@ -26,11 +26,11 @@ namespace Net7.Herramientas
             string key = "<TRIPLE_DES_KEY>";
             byte[] messageBytes = Convert.FromBase64String(pMensaje);
 
-            TripleDES cipher = TripleDES.Create();
+            using TripleDES cipher = TripleDES.Create();
             cipher.Key = MD5.HashData(Encoding.UTF8.GetBytes(key));
             cipher.Mode = CipherMode.ECB;
 
-            ICryptoTransform cryptoTransform = cipher.CreateDecryptor();
+            using ICryptoTransform cryptoTransform = cipher.CreateDecryptor();
 
             byte[] resultBytes = cryptoTransform.TransformFinalBlock(messageBytes, 0, messageBytes.Length);
 

@@ -79,10 +79,16 @@ namespace Net7.Herramientas
             encriptacion.DefineLlaves(key, iv);
 
             //Se descifra con el cifrador aes256
-            string strDescifraCesar = encriptacion.Descifra(texto).Mensaje;
+            Encriptar_Aes_256.Respuesta descifraAes = encriptacion.Descifra(texto);
 
-            //Descifrar con cesar
-            return cesar.Descifra(strDescifraCesar).Mensaje;
+            //Descifrar con cesar; un error de cualquiera de los dos no se devuelve como dato
+            Encriptar_Aes_256.Respuesta descifraCesar = descifraAes.Correcto ? cesar.Descifra(descifraAes.Mensaje) : descifraAes;
+            if (!descifraCesar.Correcto)
+            {
+                throw new CryptographicException(descifraCesar.Mensaje);
+            }
+
+            return descifraCesar.Mensaje;
         }
 
         public class Encriptar_Aes_256

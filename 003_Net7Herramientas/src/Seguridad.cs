@@ -39,10 +39,8 @@ namespace Net7.Herramientas
 
         public static string GetSHA256(string str)
         {
-            UTF8Encoding utf8 = new UTF8Encoding();
-
             StringBuilder sb = new StringBuilder();
-            byte[] hash = SHA256.HashData(utf8.GetBytes(str));
+            byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(str));
             for (int i = 0; i < hash.Length; i++)
             {
                 sb.AppendFormat("{0:x2}", hash[i]);

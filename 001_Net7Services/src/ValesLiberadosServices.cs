@@ -12,7 +12,7 @@ namespace Net7.Services
     /// Saves released vouchers and their products through the region-scoped connection; IdRegion
     /// must be set before either insert.
     /// </summary>
-    public class ValesLiberadosServices : IValesLiberdosServices
+    public class ValesLiberadosServices : IValesLiberadosServices
     {
         private readonly           IUnitOfWork _unitOfWork;
         private                    string      _IdRegion;

@@ -23,7 +23,7 @@ namespace Net7.WebApi
             builder.Services.AddScoped<IUnitOfWork, UnitOfWorkSqlServer>();
             builder.Services.AddScoped<ITokenServices, TokenServices>();
             builder.Services.AddScoped<IWebApiServices, WebApiServices>();
-            builder.Services.AddScoped<IValesLiberdosServices, ValesLiberadosServices>();
+            builder.Services.AddScoped<IValesLiberadosServices, ValesLiberadosServices>();
 
             // The services log through log4net; its basic configuration writes to the console.
             BasicConfigurator.Configure(LogManager.GetRepository(typeof(Program).Assembly));

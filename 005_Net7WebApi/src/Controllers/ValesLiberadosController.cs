@@ -10,9 +10,9 @@ namespace Net7.WebApi.Controllers
     [Route("api/[controller]")]
     public class ValesLiberadosController : ControllerBase
     {
-        private readonly IValesLiberdosServices _valesLiberadosServices;
+        private readonly IValesLiberadosServices _valesLiberadosServices;
 
-        public ValesLiberadosController(IValesLiberdosServices valesLiberadosServices)
+        public ValesLiberadosController(IValesLiberadosServices valesLiberadosServices)
         {
             _valesLiberadosServices = valesLiberadosServices;
         }

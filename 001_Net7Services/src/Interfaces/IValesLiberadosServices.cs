@@ -2,7 +2,7 @@ using Net7.Models;
 
 namespace Net7.Services.Interfaces;
 
-public interface IValesLiberdosServices
+public interface IValesLiberadosServices
 {
     string IdRegion { get; set; }
     Task<ResultadoDto> Insert(List<ValesLiberadosOnlineDto> pEntity);

@@ -29,8 +29,8 @@ public class ValesLiberadosRepository : Repository, IValesLiberadosRepository
             {
                 // Config is reloaded on every insert so that encriptarQR reads the current keys.
                 _ConfigDtos = await ListarConfig();
-                var res = SerializarJson.DesSerializar<List<RespuestaValesLiberadosDto>>(resultado.First().Data);
-                foreach (var beneficiario in res)
+                var beneficiarios = SerializarJson.DesSerializar<List<RespuestaValesLiberadosDto>>(resultado.First().Data);
+                foreach (var beneficiario in beneficiarios)
                 {
                     // Pipe-delimited payload with fixed slots. Field 3 is always "01", and fields
                     // 9 and 10 are "0" and "x" for value vouchers. Dates use the current culture's
@@ -38,11 +38,11 @@ public class ValesLiberadosRepository : Repository, IValesLiberadosRepository
                     var strencriptar = $"{beneficiario.CodReferencia}|{beneficiario.CodVale}|01|{beneficiario.CodCliente}|{beneficiario.NumLiberado}|{beneficiario.FechaInicio.ToShortDateString()}|{beneficiario.FechaExpiracion.ToShortDateString()}|{beneficiario.Valor}|0|x|{beneficiario.NombreCliente}";
                     beneficiario.DatosEncriptados = await encriptarQR(strencriptar);
                 }
-                foreach (var res2 in resultado)
+                foreach (var resultadoDto in resultado)
                 {
                     // Every result row gets the same re-serialized list, which now includes
                     // DatosEncriptados.
-                    res2.Data = SerializarJson.Serializar<RespuestaValesLiberadosDto>(res);
+                    resultadoDto.Data = SerializarJson.Serializar<RespuestaValesLiberadosDto>(beneficiarios);
                 }
             }
 
@@ -63,17 +63,17 @@ public class ValesLiberadosRepository : Repository, IValesLiberadosRepository
             if (resultado.First().Data != null && resultado.First().Data != "")
             {
                 _ConfigDtos = await ListarConfig();
-                var res = SerializarJson.DesSerializar<List<RespuestaValesLiberadosProdDto>>(resultado.First().Data);
-                foreach (var beneficiario in res)
+                var beneficiarios = SerializarJson.DesSerializar<List<RespuestaValesLiberadosProdDto>>(resultado.First().Data);
+                foreach (var beneficiario in beneficiarios)
                 {
                     // Product variant: the value slot is "0", and quantity and product code fill
                     // fields 9 and 10.
                     var strencriptar = $"{beneficiario.CodReferencia}|{beneficiario.CodVale}|01|{beneficiario.CodCliente}|{beneficiario.NumLiberado}|{beneficiario.FechaInicio.ToShortDateString()}|{beneficiario.FechaExpiracion.ToShortDateString()}|0|{beneficiario.Cantidad}|{beneficiario.CodProducto}|{beneficiario.NombreCliente}";
                     beneficiario.DatosEncriptados = await encriptarQR(strencriptar);
                 }
-                foreach (var res2 in resultado)
+                foreach (var resultadoDto in resultado)
                 {
-                    res2.Data = SerializarJson.Serializar<RespuestaValesLiberadosProdDto>(res);
+                    resultadoDto.Data = SerializarJson.Serializar<RespuestaValesLiberadosProdDto>(beneficiarios);
                 }
             }
 
@@ -128,16 +128,16 @@ public class ValesLiberadosRepository : Repository, IValesLiberadosRepository
         {
             // The command has no parameters, so all configuration rows are returned.
             var command = CreateCommand("[COI].[spConfigConsultas]");
-            var paisList = new List<ConfigDto>();
+            var configDtoList = new List<ConfigDto>();
             using (var reader = await command.ExecuteReaderAsync())
             {
                 while (await reader.ReadAsync())
                 {
-                    paisList.Add(MapToConfigDto(reader));
+                    configDtoList.Add(MapToConfigDto(reader));
                 }
             }
             command.Dispose();
-            return paisList;
+            return configDtoList;
 
         }
         catch (Exception ex)

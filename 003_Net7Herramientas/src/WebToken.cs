@@ -20,8 +20,8 @@ namespace Net7.Herramientas
             };
 
             //Definir la firma con clave secreta que yo quiera en base a todos estos parámetros
-            var key2 = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(pKey));
-            var creds = new SigningCredentials(key2, SecurityAlgorithms.HmacSha256);
+            var key = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(pKey));
+            var creds = new SigningCredentials(key, SecurityAlgorithms.HmacSha256);
             var expiration = DateTime.UtcNow.AddDays(pDiasExpiracion);
 
             var token = new JwtSecurityToken(

@@ -27,7 +27,6 @@ namespace Net7.Services
         {
             try
             {
-                var path = _environment.ContentRootPath + "\\wwwroot\\Setting\\SettingsEnviroment.json";
                 var wcoi = _configuration["WCoi"];
                 var siadcosrlid = SettingDto.SIADCOSRLID;
                 var jwt = SettingDto.JWTKEY;
@@ -37,8 +36,8 @@ namespace Net7.Services
 
                 // The company id arrives encrypted and is compared only after decrypting, so a
                 // plain id never matches WCoi.
-                var wCl = Seguridad.Decrypt(requestDto.IdEmpresa);
-                if (wCl != wcoi)
+                var wIdEmpresa = Seguridad.Decrypt(requestDto.IdEmpresa);
+                if (wIdEmpresa != wcoi)
                     return new ResultadoDto
                     {
                         Data = "",

@@ -128,11 +128,11 @@ namespace Net7.Herramientas
                     char[] charCifrado = new char[strTextoPlano.Length];
                     try
                     {
-                        for (int i = 0; i <= strTextoPlano.Length - 1; i++)
+                        for (int i = 0; i < strTextoPlano.Length; i++)
                         {
-                            if (!(strTextoPlano[i] == '\0'))
+                            if (strTextoPlano[i] != '\0')
                             {
-                                charCifrado[i] = Convert.ToChar(Convert.ToInt64(Convert.ToChar(strTextoPlano[i])) + this.Rotacion);
+                                charCifrado[i] = Convert.ToChar(Convert.ToInt64(strTextoPlano[i]) + this.Rotacion);
                             }
                         }
 
@@ -155,11 +155,11 @@ namespace Net7.Herramientas
                     char[] charCifrado = new char[strTextoCifrado.Length];
                     try
                     {
-                        for (int i = 0; i <= strTextoCifrado.Length - 1; i++)
+                        for (int i = 0; i < strTextoCifrado.Length; i++)
                         {
-                            if (!(strTextoCifrado[i] == '\0'))
+                            if (strTextoCifrado[i] != '\0')
                             {
-                                charCifrado[i] = Convert.ToChar(Convert.ToInt64(Convert.ToChar(strTextoCifrado[i])) - this.Rotacion);
+                                charCifrado[i] = Convert.ToChar(Convert.ToInt64(strTextoCifrado[i]) - this.Rotacion);
                             }
                         }
 

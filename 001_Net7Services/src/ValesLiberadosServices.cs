@@ -35,12 +35,11 @@ namespace Net7.Services
             {
                 // The connection is opened with the fixed "00" and the current region, so a null
                 // IdRegion reaches the unit of work unchanged.
-                using var context = _unitOfWork.CrearCadenaConexion("00", _IdRegion);
+                using (var context = _unitOfWork.CrearCadenaConexion("00", _IdRegion))
                 {
                     // The 1 here and the 2 in InsertProd are the only difference in how the
                     // repository is called for vouchers and products.
-                    var lReturn = await context.Repositories.ValesLiberadosRepository.Insert(pEntity, 1);
-                    return lReturn;
+                    return await context.Repositories.ValesLiberadosRepository.Insert(pEntity, 1);
                 }
             }
             catch (SqlException ex)
@@ -71,10 +70,9 @@ namespace Net7.Services
         {
             try
             {
-                using var context = _unitOfWork.CrearCadenaConexion("00", _IdRegion);
+                using (var context = _unitOfWork.CrearCadenaConexion("00", _IdRegion))
                 {
-                    var lReturn = await context.Repositories.ValesLiberadosRepository.InsertProd(pEntity, 2);
-                    return lReturn;
+                    return await context.Repositories.ValesLiberadosRepository.InsertProd(pEntity, 2);
                 }
             }
             catch (SqlException ex)

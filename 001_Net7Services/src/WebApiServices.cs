@@ -38,18 +38,16 @@ namespace Net7.Services
             {
                 // -1 for region or branch is the default passed through when the caller names
                 // none.
-                using var context = _unitOfWork.CrearCadenaConexion(_PassSql, pRegion, pSucursalId);
+                using (var context = _unitOfWork.CrearCadenaConexion(_PassSql, pRegion, pSucursalId))
                 {
                     // Both branches make the same call with a 120 timeout, so Opcion does not
                     // change behaviour yet.
                     switch (pRequest.Opcion)
                     {
                         case 1:
-                            var lReturn = await context.Repositories.WebApiRepository.InsertUpdate(pRequest, 120);
-                            return lReturn;
+                            return await context.Repositories.WebApiRepository.InsertUpdate(pRequest, 120);
                         default:
-                            var lReturn2 = await context.Repositories.WebApiRepository.InsertUpdate(pRequest, 120);
-                            return lReturn2;
+                            return await context.Repositories.WebApiRepository.InsertUpdate(pRequest, 120);
                     }
                 }
             }
@@ -70,13 +68,12 @@ namespace Net7.Services
         {
             try
             {
-                using var context = _unitOfWork.CrearCadenaConexion(_PassSql, pRegion, pSucursalId);
+                using (var context = _unitOfWork.CrearCadenaConexion(_PassSql, pRegion, pSucursalId))
                 {
                     switch (pRequest.Opcion)
                     {
                         default:
-                            var lReturn2 = await context.Repositories.WebApiRepository.Consultas(pRequest, 120);
-                            return lReturn2;
+                            return await context.Repositories.WebApiRepository.Consultas(pRequest, 120);
                     }
                 }
             }
@@ -95,12 +92,11 @@ namespace Net7.Services
         {
             try
             {
-                using var context = _unitOfWork.CrearCadenaConexion(_PassSql, pRegion, pSucursalId);
+                using (var context = _unitOfWork.CrearCadenaConexion(_PassSql, pRegion, pSucursalId))
                 {
                     // Login goes through the same Consultas repository call as ordinary queries,
                     // so the request must name the login procedure itself.
-                    var lReturn = await context.Repositories.WebApiRepository.Consultas(pRequest, 120);
-                    return lReturn;
+                    return await context.Repositories.WebApiRepository.Consultas(pRequest, 120);
                 }
             }
             catch (Exception ex)

@@ -1,7 +1,6 @@
 using Net7.Models;
 using Net7.Services.Interfaces;
 using Net7.Herramientas;
-using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Configuration;
 
 namespace Net7.Services
@@ -13,13 +12,11 @@ namespace Net7.Services
     public class TokenServices : ITokenServices
     {
         private readonly IConfiguration          _configuration;
-        private readonly IHostEnvironment        _environment;
         public SettingDto SettingDto { get; set; }
 
-        public TokenServices(IConfiguration configuration, IHostEnvironment environment, SettingDto settingDto)
+        public TokenServices(IConfiguration configuration, SettingDto settingDto)
         {
             _configuration = configuration;
-            _environment = environment;
             SettingDto = settingDto;
         }
 
